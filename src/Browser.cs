@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace VRKeys
+{
+    public class Browser : MonoBehaviour
+    {
+        public GameObject browserCube;
+
+        public void SetTextureOnCube(object[] parms)
+        {
+        }
+    }
+}
