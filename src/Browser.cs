@@ -8,6 +8,7 @@ namespace VRKeys
 
         public void SetTextureOnCube(object[] parms)
         {
+            StartCoroutine(Information.SetTexture(parms));
         }
     }
 }

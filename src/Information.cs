@@ -118,6 +118,7 @@ public static class Information
         BinaryFormatter bf = new BinaryFormatter();
         // Writes to the same folder that LoadPalaceInformation reads from. File.Create replaces
         // any earlier backup for this palace.
+        Directory.CreateDirectory(UnityEngine.Application.persistentDataPath + "/backup");
         FileStream file = File.Create(UnityEngine.Application.persistentDataPath + "/backup/" + PalaceName);
         bf.Serialize(file, saved);
         file.Close();
@@ -302,7 +303,7 @@ public static class Information
     /// </summary>
     private static int ExtractIndexFromContainerName(String container){return Int32.Parse(container.Substring(17));}
 
-    private static IEnumerator SetTexture(object[] parms)
+    internal static IEnumerator SetTexture(object[] parms)
     {
         string url = (string)parms[0];
         GameObject cube = (GameObject)parms[1];

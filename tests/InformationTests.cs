@@ -1,12 +1,28 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using Boomlagoon.JSON;
 using UnityEngine;
+using VRKeys;
 using Xunit;
 
 // Information is static: its tests must not run side by side.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class InformationTests
+public class InformationTests : IDisposable
 {
+    public InformationTests()
+    {
+        Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(Application.persistentDataPath, true);
+    }
+
     private static void LoadContext()
     {
         Information.Initialize();
@@ -90,5 +106,88 @@ public class InformationTests
         Information.BrowserOpen = true;
         Assert.False(Information.CanTeleport);
         Information.BrowserOpen = false;
+    }
+
+    private static Browser MakeBrowser()
+    {
+        Browser browser = new GameObject("Browser").AddComponent<Browser>();
+        browser.browserCube = new GameObject("Cube");
+        browser.browserCube.AddComponent<Renderer>();
+        return browser;
+    }
+
+    private static string WriteImage(string name, byte[] bytes)
+    {
+        string path = Path.Combine(Application.persistentDataPath, name);
+        File.WriteAllBytes(path, bytes);
+        return new Uri(path).AbsoluteUri;
+    }
+
+    private static byte[] TextureOf(GameObject cube)
+    {
+        return ((Texture2D)cube.GetComponent<Renderer>().material.mainTexture).GetRawTextureData();
+    }
+
+    [Fact]
+    public void SetTextureOnCubePutsImageOnCube()
+    {
+        string url = WriteImage("image.png", new byte[] { 1, 2, 3 });
+        GameObject cube = new GameObject("cube");
+        cube.AddComponent<Renderer>();
+        MakeBrowser().SetTextureOnCube(new object[] { url, cube });
+        Assert.Equal(new byte[] { 1, 2, 3 }, TextureOf(cube));
+    }
+
+    [Fact]
+    public void SaveThenLoadRestoresPalace()
+    {
+        string first = WriteImage("a.png", new byte[] { 1 });
+        string second = WriteImage("b.png", new byte[] { 2 });
+        LoadContext();
+        Information.etbrUrl = "palace.json";
+        Information.palaceMapName = "Map";
+        GameObject[] cubes = { new GameObject("a"), new GameObject("b"), new GameObject("c") };
+        for (int i = 0; i < cubes.Length; i++)
+        {
+            cubes[i].transform.localPosition = new Vector3(i, 2, 3);
+            cubes[i].transform.localScale = new Vector3(1, i + 2, 1);
+            cubes[i].transform.rotation = new Quaternion(0, 0, i, 1);
+        }
+        Information.AddCubeOnEtbr(cubes[0], first, 1);
+        Information.AddCubeOnEtbr(cubes[1], second, 2);
+        Information.AddCubeOnEtbr(cubes[2], first, 2);
+        Information.SavePalaceInformation();
+
+        Information.Initialize();
+        Information.etbrUrl = Information.palaceMapName = null;
+        Browser browser = MakeBrowser();
+        Assert.Equal("Map", Information.LoadPalaceInformation("My_Palace", browser));
+        Assert.Equal(2, Information.NumberEtbr);
+        Assert.Equal("palace.json", Information.etbrUrl);
+        Assert.Equal(new[] { first }, Information.CubesUrls["EtbrCubeContainer1"]);
+        Assert.Equal(new[] { second, first }, Information.CubesUrls["EtbrCubeContainer2"]);
+        List<GameObject> loaded = new List<GameObject>(Information.CubeContainer["EtbrCubeContainer1"]);
+        loaded.AddRange(Information.CubeContainer["EtbrCubeContainer2"]);
+        Assert.Equal(3, loaded.Count);
+        for (int i = 0; i < cubes.Length; i++)
+        {
+            Assert.Equal(cubes[i].transform.localPosition, loaded[i].transform.localPosition);
+            Assert.Equal(cubes[i].transform.localScale, loaded[i].transform.localScale);
+            Assert.Equal(cubes[i].transform.rotation, loaded[i].transform.rotation);
+            Assert.Equal(new byte[] { (byte)(i % 2 + 1) }, TextureOf(loaded[i]));
+        }
+        Assert.Equal("Error", Information.LoadPalaceInformation("Other_Palace", browser));
+    }
+
+    [Fact]
+    public void BackupOfAnotherTypeIsRefused()
+    {
+        Directory.CreateDirectory(Application.persistentDataPath + "/backup");
+        using (FileStream file = File.Create(Application.persistentDataPath + "/backup/Other"))
+        {
+            new BinaryFormatter().Serialize(file, new Dictionary<string, string> { { "a", "b" } });
+        }
+        Information.Initialize();
+        Assert.Throws<SerializationException>(() => Information.LoadPalaceInformation("Other", MakeBrowser()));
     }
 }
