@@ -51,7 +51,7 @@ public static class Information
         {
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new SavedPalaceBinder();
-            FileStream file = File.Open(savePath, FileMode.Open);
+            using FileStream file = File.Open(savePath, FileMode.Open);
             var saved = (SavedPalace)bf.Deserialize(file);
             file.Close();
             numberEtbr = saved.numberEtbr;
@@ -119,7 +119,7 @@ public static class Information
         // Writes to the same folder that LoadPalaceInformation reads from. File.Create replaces
         // any earlier backup for this palace.
         Directory.CreateDirectory(UnityEngine.Application.persistentDataPath + "/backup");
-        FileStream file = File.Create(UnityEngine.Application.persistentDataPath + "/backup/" + PalaceName);
+        using FileStream file = File.Create(UnityEngine.Application.persistentDataPath + "/backup/" + PalaceName);
         bf.Serialize(file, saved);
         file.Close();
     }
