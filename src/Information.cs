@@ -67,8 +67,7 @@ public static class Information
                 // the cubes have no transformed parent.
                 GameObject cube = (GameObject) MonoBehaviour.Instantiate(browser.browserCube, position, rotation);
                 cube.transform.localScale = new Vector3(savedCube.scale[0],savedCube.scale[1],savedCube.scale[2]);
-                var parms = new object[]{savedCube.url,cube};
-                browser.SetTextureOnCube(parms);
+                browser.SetTextureOnCube(new object[]{savedCube.url,cube});
                 // The container key is turned back into an index so the cube lands under the same
                 // "EtbrCubeContainer" + index key, and its URL keeps the same position as the cube
                 // in the parallel list.
